@@ -80,10 +80,10 @@ namespace MimeNexCLIBridge
         public unsafe int Finish()
         {
             HINSTANCE__* ptr = this.hDll;
-            // hDll is left set after freeing, so canPrinterCommand still returns 1 and initializeX
-            // still returns -1.
             if (ptr != (HINSTANCE__*)null && Module1.FreeLibrary(ptr) == 0)
                 return -1;
+            // Cleared as in nf(), so that canPrinterCommand answers 0 and initializeX can load again.
+            this.hDll = (HINSTANCE__*)null;
             return 0;
         }
 

@@ -325,6 +325,14 @@ namespace MireRo
     }
 
     /// <summary>
+    /// Print on card mode
+    /// </summary>
+    public enum CommonCardPrinterData_CPMode
+    {
+        MONO_SIDE = 0x00,               ///The film is transferred to the card's upper side
+    }
+
+    /// <summary>
     /// Card flip (Support only for K60)
     /// </summary>
     public enum CommonCardPrinterData_CardFlip
@@ -390,6 +398,10 @@ namespace MireRo
         /// the other.
         /// </summary>
         K = 0x00,
+        /// <summary>
+        /// No colour plane.
+        /// </summary>
+        Undefine = -1,
         C = 0x01,
         M = 0x02,
         Y = 0x03,
@@ -451,6 +463,15 @@ namespace MireRo
     }
 
     /// <summary>
+    /// Printer firmware buffers of the LCD
+    /// </summary>
+    public enum CommonCardPrinterData_BufferID
+    {
+        LCD_STAMP_IMAGE = 0x20,         ///Backlight colour and 128x32 user display image
+        LCD_TIMER = 0x21                ///Last released button and display timer; a zero timer releases the LCD
+    }
+
+    /// <summary>
     /// LUTTable Select
     /// </summary>
     public enum CommonCardPrinterData_LUTColor
@@ -460,6 +481,7 @@ namespace MireRo
         /// 0 to 3; for example M = 0x04 gives 2.
         /// </summary>
         K = 0x00,    //0x00 + 0x0
+        Undefine = -1, //No table
         C = 0x02,    //0x00 + 0x2
         M = 0x04,    //0x00 + 0x4
         Y = 0x06     //0x00 + 0x6
@@ -781,6 +803,15 @@ namespace MireRo
         SCARD_RESET_CARD = 0x00000001,              //Reset on close
         SCARD_UNPOWER_CARD = 0x00000002,            //Power down on close
         SCARD_EJECT_CARD = 0x00000003               //Close and eject card 
+    }
+
+    /// <summary>
+    /// Results of the smart card calls
+    /// </summary>
+    public enum CommonCardPrinterData_SCARD_ERROR : uint
+    {
+        SCARD_S_SUCCESS = 0x00000000,               //No error
+        SCARD_E_NO_LISTENER = 0x80100070            //The printer is not initialized, so no reader answers
     }
 
     /// <summary>

@@ -175,8 +175,9 @@ namespace MireRo
         /// </summary>
         public virtual void M_RefreshPrinterList()
         {
-            // Each scan appends to Printers and ConnectionAddressModel without clearing them, so
-            // calling this twice lists the same printers twice.
+            // A refresh starts the list again.
+            this.Printers = 0;
+            this.ConnectionAddressModel = new string[10, 3];
             GetK60PrintersByUSB();
             GetK30PrintersByUSB();
             GetK60PrintersByLAN();
@@ -190,7 +191,9 @@ namespace MireRo
         public virtual void M_RefreshPrinterList(ref PrintersListLog listLog)
         {
             // Each log field holds the last return code of its own scan, so a failure in one port
-            // type does not hide results from the others.
+            // type does not hide results from the others. A refresh starts the list again.
+            this.Printers = 0;
+            this.ConnectionAddressModel = new string[10, 3];
             listLog.K60USB = GetK60PrintersByUSB();
             listLog.K30USB = GetK30PrintersByUSB();
             listLog.K60LAN = GetK60PrintersByLAN();
@@ -886,6 +889,42 @@ namespace MireRo
                         return (Int32)LAN_ISO_Format.T_NOP;
                 }
             }
+        }
+
+        /// <summary>
+        /// Writes each mag stripe track that has text, in the track's own format.
+        /// </summary>
+        /// <param name="magData">The mag data.</param>
+        /// <returns>Error Codes.</returns>
+        public virtual unsafe CommonCardPrinterData_JobResult M_WriteMG(ref MagData magData)
+        {
+            if (!this.Initialized_Printer)
+            {
+                return CommonCardPrinterData_JobResult.PrinterNotInitialized;
+            }
+            string[] tracks = { magData.track1, magData.track2, magData.track3 };
+            MSG_ISO_Format[] formats = { magData.track1_format, magData.track2_format, magData.track3_format };
+            Int32 Status = 0;
+            // The writing stops at the first track the printer does not accept.
+            for (Int32 i = 0; (i < 3) && (Status == 0); i++)
+            {
+                if (String.IsNullOrEmpty(tracks[i]))
+                {
+                    continue;
+                }
+                Int32 iBusy = 0;
+                Byte[] data = System.Text.Encoding.ASCII.GetBytes(tracks[i]);
+                fixed (byte* pdata = data)
+                {
+                    Status = Command.writeMG(IPAdress, ref iBusy, iSlot, iID, GetCompatibleISO_Format(formats[i]), pdata, data.Length);
+                }
+                // As with the other LAN calls, the result comes from iBusy.
+                if (Port.Equals("LAN"))
+                {
+                    Status = (Int32)iBusy;
+                }
+            }
+            return (CommonCardPrinterData_JobResult)(Int32)Status;
         }
 
         /// <summary>
@@ -2346,6 +2385,28 @@ namespace MireRo
                     {
                         LastReleasedButton = (CommonCardPrinterData_LastReleasedButton)buffer[0];
                     }
+                }
+            }
+            return (CommonCardPrinterData_JobResult)(Int32)Status;
+        }
+
+        /// <summary>
+        /// Releases the LCD from the user display by writing a zero timer to the printer.
+        /// </summary>
+        /// <returns>Error Codes.</returns>
+        public virtual unsafe CommonCardPrinterData_JobResult S_ExitDisplay()
+        {
+            if (!this.Initialized_Printer)
+            {
+                return CommonCardPrinterData_JobResult.PrinterNotInitialized;
+            }
+            Int32 Status = -1;
+            if (Port == "USB")
+            {
+                Byte[] buffer = new Byte[4];
+                fixed (byte* buf = buffer)
+                {
+                    Status = Command.writeBuffer(iSlot, iID, (Int32)CommonCardPrinterData_BufferID.LCD_TIMER, buf, buffer.Length);
                 }
             }
             return (CommonCardPrinterData_JobResult)(Int32)Status;

@@ -1,0 +1,9 @@
+namespace MireRo
+{
+    /// <summary>
+    /// The SDK as callers create it.
+    /// </summary>
+    public class CardPrinterSdk : SdkInterface
+    {
+    }
+}
