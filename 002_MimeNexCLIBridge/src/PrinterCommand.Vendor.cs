@@ -43,10 +43,10 @@ namespace MimeNexCLIBridge
             return this.hDll == null ? -1 : 0;
         }
 
-        public unsafe int LoadDLL_K60_USB() { return this.LoadDLL("K60_USB"); }
-        public unsafe int LoadDLL_K30_USB() { return this.LoadDLL("K30_USB"); }
-        public unsafe int LoadDLL_K60_LAN() { return this.LoadDLL("K60_LAN"); }
-        public unsafe int LoadDLL_K30_LAN() { return this.LoadDLL("K30_LAN"); }
+        public int LoadDLL_K60_USB() { return this.LoadDLL("K60_USB"); }
+        public int LoadDLL_K30_USB() { return this.LoadDLL("K30_USB"); }
+        public int LoadDLL_K60_LAN() { return this.LoadDLL("K60_LAN"); }
+        public int LoadDLL_K30_LAN() { return this.LoadDLL("K30_LAN"); }
 
         /// <summary>
         /// Loads a vendor library for the printer scans, in place of the one loaded before (null frees it only);
