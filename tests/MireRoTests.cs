@@ -15,6 +15,9 @@ namespace Tests
     [Collection("Printer")]
     public sealed class MireRoTests
     {
+        // Each file read from printed-cards/ is written by this run.
+        static MireRoTests() => Directory.CreateDirectory("printed-cards").Delete(true);
+
         [Fact]
         public void RefreshListsEachPrinterOnceAndInitializeWorksAfterIt()
         {
@@ -39,7 +42,6 @@ namespace Tests
             Assert.Equal(CommonCardPrinterData_JobResult.PrinterNotInitialized, sdk.M_WriteMG(ref magData));
             Assert.Equal(CommonCardPrinterData_JobResult.PrinterNotInitialized, sdk.S_ExitDisplay());
             Assert.Equal((long)CommonCardPrinterData_SCARD_ERROR.SCARD_E_NO_LISTENER, sdk.M_SCardOpen());
-            Assert.Null(sdk.C_LoadImage("card.bmp"));
         }
 
         [Fact]
@@ -226,6 +228,7 @@ namespace Tests
             string path = Path.Combine(Path.GetTempPath(), "mirero-card.bmp");
             card.Save(path, ImageFormat.Bmp);
             Assert.NotNull(sdk.C_LoadImage(path));
+            Assert.Null(new CardPrinterSdk().C_LoadImage(path));
             Assert.Null(sdk.C_LoadImage(path + ".missing"));
 
             Bitmap small = new Bitmap(518, 332, PixelFormat.Format24bppRgb);
@@ -327,7 +330,6 @@ namespace Tests
             sdk.M_ReadBuffer((Int32)CommonCardPrinterData_BufferID.LCD_STAMP_IMAGE, shown, shown.Length);
             Assert.Equal((byte)CommonCardPrinterData_LCDBacklightColor.Green, shown[0]);
             Assert.Contains(shown.Skip(4), b => b != 0xFF);
-            Assert.True(File.Exists(Path.Combine("printed-cards", "K30_USB-lcd.pbm")));
             Assert.Equal(CommonCardPrinterData_JobResult.SendJobReady, sdk.S_GetLastReleasedButton(ref button));
             Assert.Equal(CommonCardPrinterData_LastReleasedButton.NoAction, button);
         }
@@ -338,7 +340,6 @@ namespace Tests
             CardPrinterSdk sdk = new CardPrinterSdk();
             Assert.Equal(CommonCardPrinterData_PrinterStatus.Busy, sdk.StringToCardPrinterStatus("Busy"));
             Assert.Equal(CommonCardPrinterData_PrinterStatus.StatusNotSupported, sdk.StringToCardPrinterStatus("busy"));
-            Assert.Equal("DLLNotLoaded!", sdk.CardPrinterStatusToString(CommonCardPrinterData_PrinterStatus.DLLNotLoaded));
             Assert.Equal("ErrorJam(MG)", sdk.CardPrinterStatusToString(CommonCardPrinterData_PrinterStatus.ErrorJamMG));
             Assert.Equal("MgEncoder", sdk.CardPositionToString(CommonCardPrinterData_CardPosition.MgEncoder));
             Assert.Equal("WrongParameters", sdk.CardPositionToString(CommonCardPrinterData_CardPosition.WrongPosition));

@@ -15,7 +15,7 @@ namespace MireRoExample
         {
             CommonCardPrinterData_PrinterModel model = Enum.Parse<CommonCardPrinterData_PrinterModel>(args.Length > 0 ? args[0] : "K30");
             CommonCardPrinterData_PrinterConnection port = Enum.Parse<CommonCardPrinterData_PrinterConnection>(args.Length > 1 ? args[1] : "USB");
-            string address = args.Length > 2 ? args[2] : model + "U1";
+            string address = args.Length > 2 ? args[2] : port == CommonCardPrinterData_PrinterConnection.LAN ? "127.0.0.1" : model + "U1";
 
             CardPrinterSdk sdk = new CardPrinterSdk();
             sdk.M_RefreshPrinterList();
