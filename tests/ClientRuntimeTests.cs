@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using ClientRuntime;
 using ClientRuntime.EspfRequest;
 using Dpds;
@@ -29,6 +33,26 @@ namespace Tests
 
         [Fact]
         public void SendEchoReturnsTheData() => Assert.Equal("hello \"json\" é", BusinessHelper.SendEcho("hello \"json\" é"));
+
+        [Fact]
+        public void SendEchoReadsAnAnswerSentInTwoParts()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task service = Task.Run(() =>
+            {
+                using TcpClient client = listener.AcceptTcpClient();
+                NetworkStream stream = client.GetStream();
+                stream.Read(new byte[4096]);
+                stream.Write("{\"jsonrpc\":\"2.0\",\"result\":\"hel"u8);
+                Thread.Sleep(200);
+                stream.Write("lo\",\"id\":\"1\"}"u8);
+            });
+            BusinessHelper.Port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+            Assert.Equal("hello", BusinessHelper.SendEcho("hello"));
+            service.Wait();
+            listener.Stop();
+        }
 
         [Fact]
         public void AddRemoveDeviceAddsThenRemoves()

@@ -32,10 +32,10 @@ namespace ClientRuntime
             try
             {
                 LastRequest = SerializationTools.jsonSerialize(obj, obj.GetType());
-                // The DTOs use a field named "parameters" and the JSON-RPC member is "params".
-                // This is a plain text replace, so any string value containing "parameters" is
-                // renamed too.
-                LastRequest = LastRequest.Replace("parameters", "params");                
+                // The DTOs use a field named "parameters" and the JSON-RPC member is "params". Only
+                // the quoted member name followed by its colon is renamed; inside a string value
+                // the quotes are escaped, so user data stays as it is.
+                LastRequest = LastRequest.Replace("\"parameters\":", "\"params\":");                
             }
             catch (Exception ex)
             {
@@ -75,7 +75,7 @@ namespace ClientRuntime
         {
             // Repeats the rename so that callers of SendRequest with raw serialized text also get
             // "params".
-            request = request.Replace("parameters", "params");
+            request = request.Replace("\"parameters\":", "\"params\":");
             switch (ctype)
             { 
                 case EspfCommunicationPocessType.TCP:            
@@ -114,10 +114,10 @@ namespace ClientRuntime
                 int bytes = 0;
                 
                 bool tested = false;
-                // Reads at least once, then keeps reading while data is already buffered. The 10
-                // ms pause lets more data arrive; a reply that arrives later than that is cut
-                // short.
-                while (stream.DataAvailable || !tested)
+                // Reads at least once, then keeps reading while data is already buffered, or while
+                // the answer is not yet a whole JSON value and the connection is still open, so a
+                // reply sent in several parts is read whole however long the pause between them.
+                while (stream.DataAvailable || !tested || ((bytes > 0) && !IsCompleteJson(val)))
                 {
                     // A read can split a multibyte UTF-8 character across chunks, and each chunk
                     // is decoded separately.
@@ -178,6 +178,29 @@ namespace ClientRuntime
                 client.Dispose();
             }
             return val;
+        }
+
+        /// <summary>
+        /// Tells whether the text is a whole JSON value, or text that more bytes cannot make one.
+        /// </summary>
+        static bool IsCompleteJson(string text)
+        {
+            var reader = new System.Text.Json.Utf8JsonReader(System.Text.Encoding.UTF8.GetBytes(text), false, default);
+            try
+            {
+                while (reader.Read())
+                {
+                    if ((reader.CurrentDepth == 0) && (reader.TokenType != System.Text.Json.JsonTokenType.StartObject) && (reader.TokenType != System.Text.Json.JsonTokenType.StartArray))
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+            catch (System.Text.Json.JsonException)
+            {
+                return true;
+            }
         }
 
         /// <summary>
