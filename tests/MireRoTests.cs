@@ -62,8 +62,10 @@ namespace Tests
         public void CallsReachOnlyThePrinterAtTheAddress(CommonCardPrinterData_PrinterConnection port, string address)
         {
             CardPrinterSdk sdk = new CardPrinterSdk();
-            sdk.X_Initialize(CommonCardPrinterData_PrinterModel.K30, port, address);
-            Assert.Equal(CommonCardPrinterData_PrinterStatus.CommunicationError, sdk.M_Status());
+            // No USB printer has that address, so nothing is initialized; a LAN call goes to the address.
+            Int32 result = sdk.X_Initialize(CommonCardPrinterData_PrinterModel.K30, port, address);
+            Assert.Equal(CommonCardPrinterData_PrinterStatus.CommunicationError, port == CommonCardPrinterData_PrinterConnection.USB ? (CommonCardPrinterData_PrinterStatus)result : sdk.M_Status());
+            Assert.NotEqual(CommonCardPrinterData_JobResult.SendJobReady, sdk.M_Rezero(CommonCardPrinterData_RezeroAction.MechanicalInitialization));
         }
 
         [Fact]
@@ -224,6 +226,9 @@ namespace Tests
             Assert.Equal(1036 * 664, data.K.Length);
             Assert.Equal(-1, sdk.C_GetYMCKfromBitmap(new Bitmap(518, 332, PixelFormat.Format24bppRgb), ref data));
             Assert.Equal(CommonCardPrinterData_JobResult.WrongParameters, sdk.S_PrintOneside(new Bitmap(1036, 664, PixelFormat.Format32bppArgb)));
+            Assert.Equal(CommonCardPrinterData_JobResult.WrongParameters, sdk.S_PrintOneside(new Bitmap(1037, 664, PixelFormat.Format24bppRgb)));
+            // An 8bpp image has no Y, M and C planes: the job stops at the first plane refused.
+            Assert.Equal(CommonCardPrinterData_JobResult.WrongParameters, sdk.S_PrintOneside(new Bitmap(1036, 664, PixelFormat.Format8bppIndexed)));
 
             string path = Path.Combine(Path.GetTempPath(), "mirero-card.bmp");
             card.Save(path, ImageFormat.Bmp);
@@ -330,6 +335,10 @@ namespace Tests
             sdk.M_ReadBuffer((Int32)CommonCardPrinterData_BufferID.LCD_STAMP_IMAGE, shown, shown.Length);
             Assert.Equal((byte)CommonCardPrinterData_LCDBacklightColor.Green, shown[0]);
             Assert.Contains(shown.Skip(4), b => b != 0xFF);
+            byte[] shownAgain = new byte[516];
+            sdk.S_DisplayLCDImage(lcd, CommonCardPrinterData_LCDBacklightColor.Green);
+            sdk.M_ReadBuffer((Int32)CommonCardPrinterData_BufferID.LCD_STAMP_IMAGE, shownAgain, shownAgain.Length);
+            Assert.Equal(shown, shownAgain);
             Assert.Equal(CommonCardPrinterData_JobResult.SendJobReady, sdk.S_GetLastReleasedButton(ref button));
             Assert.Equal(CommonCardPrinterData_LastReleasedButton.NoAction, button);
         }

@@ -109,9 +109,13 @@ namespace MireRo
             // IPAdress alone.
             if ((Int32)_Port == (Int32)CommonCardPrinterData_PrinterConnection.USB)
             {
-                // The return value is not checked, so if no matching USB printer is found the
-                // static iSlot and iID keep their previous values.
-                GetUSBSlotAndId();
+                // When no attached printer has the address, the library is released and nothing
+                // is initialized, so no later call reaches a printer by a stale slot and ID.
+                if (GetUSBSlotAndId() < 0)
+                {
+                    this.Command.Finish();
+                    return (Int32)CommonCardPrinterData_PrinterStatus.CommunicationError;
+                }
             }
             CommonCardPrinterData_PrinterStatus result = CommonCardPrinterData_PrinterStatus.Ready;
             // The flag is set before the model check so that every later call sees the printer as
@@ -268,7 +272,8 @@ namespace MireRo
             int iSlot;
             int iID;
             ret = this.Command.scanPrinter(&iSlot, &iID);
-            if (ret >= 0)
+            // The K60 scan before this one may already have filled the table's 10 rows.
+            if ((ret >= 0) && (this.Printers < 10))
             {
                 this.Printers = this.Printers + 1;
                 this.ConnectionAddressModel[this.Printers - 1, 0] = "USB";
@@ -330,10 +335,9 @@ namespace MireRo
                         // rows are added.
                         if (ret > 0)
                         {
-                            // iAcquiredNum comes from the native call and is not checked against
-                            // the 10 rows, so more than 10 replies, or a row count already near
-                            // 10, would go past the buffer or the table.
-                            for (int i = 0; i < iAcquiredNum; i++)
+                            // The records read stop at the 10 the buffer holds and at the
+                            // table's 10 rows, which earlier scans may have partly filled.
+                            for (int i = 0; (i < iAcquiredNum) && (i < 10) && (this.Printers < 10); i++)
                             {
                                 // Each printer record starts at i * 104; for example the third
                                 // printer (i = 2) starts at byte 208.
@@ -394,7 +398,7 @@ namespace MireRo
                         } while ((cnt <= 3) && (ret == 0));
                         if (ret > 0)
                         {
-                            for (int i = 0; i < iAcquiredNum; i++)
+                            for (int i = 0; (i < iAcquiredNum) && (i < 10) && (this.Printers < 10); i++)
                             {
                                 // Record offset works the same way, for example i = 1 starts at
                                 // byte 104.
@@ -470,9 +474,8 @@ namespace MireRo
             {
                 return iRet;
             }
-            // Only the single digit after the first 'U' is read, so addresses up to "U9" work;
-            // "K60U10" would be read as printer 1.
-            if (Int32.TryParse(IPAdress.Substring(IPAdress.IndexOf('U') + 1, 1), out ret))
+            // The whole number after the first 'U' is read, for example "K60U10" is printer 10.
+            if (Int32.TryParse(IPAdress.Substring(IPAdress.IndexOf('U') + 1), out ret))
             {
                 int slot;
                 int id;
@@ -483,11 +486,10 @@ namespace MireRo
                 // The enumeration uses whichever USB library was loaded last, so the model must
                 // match the one used during the scan.
                 iRet = Command.scanPrinter(&slot, &id);
-                // The first ID is tested even if scanPrinter failed, in which case slot and id
-                // hold whatever the native call left in them.
+                // An ID is tested only when the scan found a printer.
                 do
                 {
-                    if (id == ret)
+                    if ((iRet >= 0) && (id == ret))
                     {
                         bFound = true;
                         break;
@@ -1047,8 +1049,8 @@ namespace MireRo
             {
                 return CommonCardPrinterData_JobResult.PrinterNotInitialized;
             }
-            // A null plane throws here, before any size check.
-            Int32 datacnt = pbyPlane.Length;
+            // A null plane counts as empty, so it fails the size check.
+            Int32 datacnt = (pbyPlane == null) ? 0 : pbyPlane.Length;
             // A single plane must be exactly width*height bytes, for example 2,751,616 for K60;
             // other models are not checked.
             if (PrinterModel == "K60")
@@ -1234,16 +1236,23 @@ namespace MireRo
                         CommonCardPrinterData_FilmInit.Adjusted, CommonCardPrinterData_ImmediateFlag.AfterFinish);
             }
             // Only the Y, M and C planes are sent; for an 8bpp image C_GetYMCKfromBitmap fills
-            // only K, so these planes stay null and M_ImageOut would throw.
+            // only K, so these planes stay null and M_ImageOut answers WrongParameters.
             YMCK_Data data = new YMCK_Data();
             C_GetYMCKfromBitmap(Image, ref data);
-            // Each step overwrites Sts, so only the final status is returned and earlier failures
-            // are hidden.
+            // The job stops at the first step that fails and returns its result.
             Sts = M_ImageOut(data.Y, CommonCardPrinterData_ImageColor.Y, CommonCardPrinterData_ImageBuffer.FirstBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_ImageOut(data.M, CommonCardPrinterData_ImageColor.M, CommonCardPrinterData_ImageBuffer.FirstBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_ImageOut(data.C, CommonCardPrinterData_ImageColor.C, CommonCardPrinterData_ImageBuffer.FirstBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             // The whole image is put on the film before it is transferred to the card and ejected.
             Sts = M_PrintOnFilm(CommonCardPrinterData_PrintColor.YMC, CommonCardPrinterData_ImageBuffer.FirstBuffer, CommonCardPrinterData_ImmediateFlag.AfterFinish);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_PrintOnCard(CommonCardPrinterData_CardDestination.CardRelease,
                              CommonCardPrinterData_CardFlip.NO, CommonCardPrinterData_ImmediateFlag.AfterFinish);
             return Sts;
@@ -1287,20 +1296,38 @@ namespace MireRo
             YMCK_Data data = new YMCK_Data();
             C_GetYMCKfromBitmap(Image1, ref data);
             Sts = M_ImageOut(data.Y, CommonCardPrinterData_ImageColor.Y, CommonCardPrinterData_ImageBuffer.FirstBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_ImageOut(data.M, CommonCardPrinterData_ImageColor.M, CommonCardPrinterData_ImageBuffer.FirstBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_ImageOut(data.C, CommonCardPrinterData_ImageColor.C, CommonCardPrinterData_ImageBuffer.FirstBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_PrintOnFilm(CommonCardPrinterData_PrintColor.YMC, CommonCardPrinterData_ImageBuffer.FirstBuffer, CommonCardPrinterData_ImmediateFlag.AfterFinish);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             // Front side: after transfer the card is turned and stays at retransfer, ready for the
             // second side.
             Sts = M_PrintOnCard(CommonCardPrinterData_CardDestination.RetransferPosition,
                             CommonCardPrinterData_CardFlip.YES, CommonCardPrinterData_ImmediateFlag.AfterFinish);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             YMCK_Data data2 = new YMCK_Data();
             C_GetYMCKfromBitmap(Image2, ref data2);
             // The back image uses the second buffer so it does not overwrite the front data.
             Sts = M_ImageOut(data2.Y, CommonCardPrinterData_ImageColor.Y, CommonCardPrinterData_ImageBuffer.SecondBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_ImageOut(data2.M, CommonCardPrinterData_ImageColor.M, CommonCardPrinterData_ImageBuffer.SecondBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_ImageOut(data2.C, CommonCardPrinterData_ImageColor.C, CommonCardPrinterData_ImageBuffer.SecondBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_PrintOnFilm(CommonCardPrinterData_PrintColor.YMC, CommonCardPrinterData_ImageBuffer.SecondBuffer, CommonCardPrinterData_ImmediateFlag.AfterFinish);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             // Only after the second transfer is the card ejected.
             Sts = M_PrintOnCard(CommonCardPrinterData_CardDestination.CardRelease,
                             CommonCardPrinterData_CardFlip.NO, CommonCardPrinterData_ImmediateFlag.AfterFinish);
@@ -1344,31 +1371,58 @@ namespace MireRo
                 Sts = M_Load(CommonCardPrinterData_CardPosition.MgEncoder, CommonCardPrinterData_CardFlip.NO,
                         CommonCardPrinterData_FilmInit.Adjusted, CommonCardPrinterData_ImmediateFlag.AfterFinish);
             }
+            // The stripe is written only to a card that reached the encoder.
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+            {
+                return Sts;
+            }
             //Write Mag
             Sts = M_WriteMG(ref magData);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             // The fixed 3-second waits give the encoder and transport time to finish; no status is
             // polled.
             System.Threading.Thread.Sleep(3000);
             //Move Card to retransfer Position
             Sts = M_Move(CommonCardPrinterData_CardPosition.RetransferPosition, CommonCardPrinterData_CardFlip.NO,
                             CommonCardPrinterData_FilmInit.Adjusted, CommonCardPrinterData_ImmediateFlag.AfterFinish);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             System.Threading.Thread.Sleep(3000);
             YMCK_Data data = new YMCK_Data();
             C_GetYMCKfromBitmap(Image1, ref data);
             Sts = M_ImageOut(data.Y, CommonCardPrinterData_ImageColor.Y, CommonCardPrinterData_ImageBuffer.FirstBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_ImageOut(data.M, CommonCardPrinterData_ImageColor.M, CommonCardPrinterData_ImageBuffer.FirstBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_ImageOut(data.C, CommonCardPrinterData_ImageColor.C, CommonCardPrinterData_ImageBuffer.FirstBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_PrintOnFilm(CommonCardPrinterData_PrintColor.YMC, CommonCardPrinterData_ImageBuffer.FirstBuffer, CommonCardPrinterData_ImmediateFlag.AfterFinish);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             // The stripe is written first, then both sides are printed, with the same turn and
             // second-buffer sequence as S_PrintBothside.
             Sts = M_PrintOnCard(CommonCardPrinterData_CardDestination.RetransferPosition,
                             CommonCardPrinterData_CardFlip.YES, CommonCardPrinterData_ImmediateFlag.AfterFinish);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             YMCK_Data data2 = new YMCK_Data();
             C_GetYMCKfromBitmap(Image2, ref data2);
             Sts = M_ImageOut(data2.Y, CommonCardPrinterData_ImageColor.Y, CommonCardPrinterData_ImageBuffer.SecondBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_ImageOut(data2.M, CommonCardPrinterData_ImageColor.M, CommonCardPrinterData_ImageBuffer.SecondBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_ImageOut(data2.C, CommonCardPrinterData_ImageColor.C, CommonCardPrinterData_ImageBuffer.SecondBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_PrintOnFilm(CommonCardPrinterData_PrintColor.YMC, CommonCardPrinterData_ImageBuffer.SecondBuffer, CommonCardPrinterData_ImmediateFlag.AfterFinish);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_PrintOnCard(CommonCardPrinterData_CardDestination.CardRelease,
                             CommonCardPrinterData_CardFlip.NO, CommonCardPrinterData_ImmediateFlag.AfterFinish);
             return Sts;
@@ -1407,26 +1461,38 @@ namespace MireRo
                 Sts = M_Load(CommonCardPrinterData_CardPosition.MgEncoder, CommonCardPrinterData_CardFlip.NO,
                         CommonCardPrinterData_FilmInit.Adjusted, CommonCardPrinterData_ImmediateFlag.AfterFinish);
             }
-            // Unlike the two-sided version, this stops if the card could not reach the encoder, so
-            // the stripe is never written to a card that is not there.
-            if ((Int32)Sts < 0)
+            // This stops if the card could not reach the encoder, so the stripe is never written to
+            // a card that is not there.
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
             {
                 return Sts;
             }
             //Write Mag
             Sts = M_WriteMG(ref magData);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             // The 3-second waits let the write and the move finish before the next command.
             System.Threading.Thread.Sleep(3000);
             //Move Card to retransfer Position
             Sts = M_Move(CommonCardPrinterData_CardPosition.RetransferPosition, CommonCardPrinterData_CardFlip.NO,
                             CommonCardPrinterData_FilmInit.Adjusted, CommonCardPrinterData_ImmediateFlag.AfterFinish);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             System.Threading.Thread.Sleep(3000);
             YMCK_Data data = new YMCK_Data();
             C_GetYMCKfromBitmap(Image, ref data);
             Sts = M_ImageOut(data.Y, CommonCardPrinterData_ImageColor.Y, CommonCardPrinterData_ImageBuffer.FirstBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_ImageOut(data.M, CommonCardPrinterData_ImageColor.M, CommonCardPrinterData_ImageBuffer.FirstBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_ImageOut(data.C, CommonCardPrinterData_ImageColor.C, CommonCardPrinterData_ImageBuffer.FirstBuffer);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_PrintOnFilm(CommonCardPrinterData_PrintColor.YMC, CommonCardPrinterData_ImageBuffer.FirstBuffer, CommonCardPrinterData_ImmediateFlag.AfterFinish);
+            if (Sts != CommonCardPrinterData_JobResult.SendJobReady)
+                return Sts;
             Sts = M_PrintOnCard(CommonCardPrinterData_CardDestination.CardRelease,
                             CommonCardPrinterData_CardFlip.NO, CommonCardPrinterData_ImmediateFlag.AfterFinish);
             return Sts;
@@ -1453,8 +1519,13 @@ namespace MireRo
                 // into null.
                 System.Drawing.Bitmap myBitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(path);
                 // A loaded image that is not 24bpp or 8bpp, or that has the wrong size, also gives
-                // null.
-                return Is_Image_Ok(myBitmap);
+                // null, and is disposed so that the file is not kept locked.
+                if (Is_Image_Ok(myBitmap) == null)
+                {
+                    myBitmap.Dispose();
+                    return null;
+                }
+                return myBitmap;
             }
             catch (System.Exception)
             {
@@ -1474,14 +1545,13 @@ namespace MireRo
             if ((bitmap.PixelFormat != System.Drawing.Imaging.PixelFormat.Format24bppRgb) &&
                 (bitmap.PixelFormat != System.Drawing.Imaging.PixelFormat.Format8bppIndexed))
                 return null;
-            // Integer division lets a pixel count from 1x up to just under 2x of the model size
-            // through, not only an exact match.
+            // Only the model's exact pixel count passes.
             Int32 Pix = bitmap.Height * bitmap.Width;//width* height = 2072 * 1328 for K60, width* height = 1036 * 664 for K30
-            if ((PrinterModel == "K60") && ((Pix / (2072 * 1328)) != 1))
+            if ((PrinterModel == "K60") && (Pix != (2072 * 1328)))
             {
                 return null;
             }
-            else if ((PrinterModel == "K30") && ((Pix / (1036 * 664)) != 1))
+            else if ((PrinterModel == "K30") && (Pix != (1036 * 664)))
             {
                 return null;
             }
@@ -1574,9 +1644,9 @@ namespace MireRo
             {
                 // The text is drawn into the caller's bitmap, so the input image itself is
                 // changed.
-                System.Drawing.Graphics gfx = System.Drawing.Graphics.FromImage(ImageBuf);
-                System.Drawing.Font MyFont = new System.Drawing.Font(font, font_size, style);
-                System.Drawing.SolidBrush sbrush = new System.Drawing.SolidBrush(color);
+                using System.Drawing.Graphics gfx = System.Drawing.Graphics.FromImage(ImageBuf);
+                using System.Drawing.Font MyFont = new System.Drawing.Font(font, font_size, style);
+                using System.Drawing.SolidBrush sbrush = new System.Drawing.SolidBrush(color);
                 gfx.DrawString(Text, MyFont, sbrush, UpperLeftX, UpperLeftY);
                 gfx.Dispose();
                 // The result is always rescaled to the card plane size of the current model and
@@ -2308,8 +2378,8 @@ namespace MireRo
             {
                 return null;
             }
-            // The caller's bitmap is rotated in place; Rotate180FlipX is the same as a vertical
-            // flip, so rows are sent bottom-first.
+            // The caller's bitmap is rotated in place, and turned back below; Rotate180FlipX is the
+            // same as a vertical flip, so rows are sent bottom-first.
             image.RotateFlip(System.Drawing.RotateFlipType.Rotate180FlipX);
             Byte[] imageBuffer = new Byte[LCDImageBufferSize];
             char[] imageByte = new char[LCDImageByteSize];
@@ -2341,6 +2411,7 @@ namespace MireRo
                     }
                 }
             }
+            image.RotateFlip(System.Drawing.RotateFlipType.Rotate180FlipX);
             return imageBuffer;
         }
 
