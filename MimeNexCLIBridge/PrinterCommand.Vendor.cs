@@ -38,7 +38,7 @@ namespace MimeNexCLIBridge
         private unsafe int Import(string library, int connectionType)
         {
             this.LoadDLL(null);
-            this.hDll = Module1.LoadLibrary(library);
+            this.hDll = NativeMethods.LoadLibrary(library);
             this.ConnectionType = connectionType;
             return this.hDll == null ? -1 : 0;
         }
@@ -55,8 +55,8 @@ namespace MimeNexCLIBridge
         private unsafe int LoadDLL(string library)
         {
             if (this.hScanDll != null)
-                Module1.FreeLibrary(this.hScanDll);
-            this.hScanDll = library == null ? null : Module1.LoadLibrary(library);
+                NativeMethods.FreeLibrary(this.hScanDll);
+            this.hScanDll = library == null ? null : NativeMethods.LoadLibrary(library);
             return this.hScanDll == null ? -1 : 0;
         }
 
@@ -75,7 +75,7 @@ namespace MimeNexCLIBridge
         private unsafe IntPtr Export(string name, bool scan)
         {
             HINSTANCE__* library = scan && this.hScanDll != null ? this.hScanDll : this.hDll;
-            return library == null ? IntPtr.Zero : Module1.GetProcAddress(library, name);
+            return library == null ? IntPtr.Zero : NativeMethods.GetProcAddress(library, name);
         }
 
         /// <summary>
@@ -265,15 +265,15 @@ namespace MimeNexCLIBridge
             if (this.ConnectionType != 0)
                 return -10;
             uint context = 0, length = 0;
-            int ret = Module1.SCardEstablishContext(0, null, null, &context);
+            int ret = NativeMethods.SCardEstablishContext(0, null, null, &context);
             if (ret == 0)
-                ret = Module1.SCardListReadersW(context, null, null, &length);
+                ret = NativeMethods.SCardListReadersW(context, null, null, &length);
             if (ret != 0)
                 return ret;
             PrinterCommand.hContext2 = context;
             Marshal.FreeHGlobal((IntPtr)PrinterCommand.mszReader2);
             PrinterCommand.mszReader2 = (char*)Marshal.AllocHGlobal((int)length * 2);
-            return Module1.SCardListReadersW(context, null, PrinterCommand.mszReader2, &length);
+            return NativeMethods.SCardListReadersW(context, null, PrinterCommand.mszReader2, &length);
         }
 
         public unsafe int M_SCardConnect(uint dwShareMode, uint dwPreferredProtocols, uint* pdwActiveProtocol)
@@ -281,7 +281,7 @@ namespace MimeNexCLIBridge
             if (this.ConnectionType != 0)
                 return -10;
             uint card;
-            int ret = Module1.SCardConnectW(PrinterCommand.hContext2, PrinterCommand.mszReader2, dwShareMode, dwPreferredProtocols, &card, pdwActiveProtocol);
+            int ret = NativeMethods.SCardConnectW(PrinterCommand.hContext2, PrinterCommand.mszReader2, dwShareMode, dwPreferredProtocols, &card, pdwActiveProtocol);
             if (ret == 0)
                 PrinterCommand.hCardHandle2 = card;
             return ret;
@@ -297,7 +297,7 @@ namespace MimeNexCLIBridge
             SCARD_IO_REQUEST send = new SCARD_IO_REQUEST { dwProtocol = iSendPci == 3 ? 0x10000u : (uint)iSendPci, cbPciLength = 8 };
             SCARD_IO_REQUEST recv = send;
             uint length = (uint)pcbRecvLength;
-            int ret = Module1.SCardTransmit(PrinterCommand.hCardHandle2, &send, pbSendBuffer, (uint)cbSendLength, &recv, pbRecvBuffer, &length);
+            int ret = NativeMethods.SCardTransmit(PrinterCommand.hCardHandle2, &send, pbSendBuffer, (uint)cbSendLength, &recv, pbRecvBuffer, &length);
             pcbRecvLength = (int)length;
             iRecvPci = recv.dwProtocol == 0x10000u ? 3 : (int)recv.dwProtocol;
             return ret;
@@ -311,7 +311,7 @@ namespace MimeNexCLIBridge
             if (this.ConnectionType != 0)
                 return -10;
             SCARD_READERSTATEW state = new SCARD_READERSTATEW { szReader = PrinterCommand.mszReader2, dwCurrentState = *pdwCurrentState };
-            int ret = Module1.SCardGetStatusChangeW(PrinterCommand.hContext2, dwTimeout, &state, 1);
+            int ret = NativeMethods.SCardGetStatusChangeW(PrinterCommand.hContext2, dwTimeout, &state, 1);
             if (ret != 0)
                 return ret;
             for (iReaderLen = 0; state.szReader[iReaderLen] != '\0'; iReaderLen++)

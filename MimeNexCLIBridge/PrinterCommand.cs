@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 namespace MimeNexCLIBridge
 {
@@ -30,11 +29,8 @@ namespace MimeNexCLIBridge
                 return 2;
             if (MG_Format == 52 || MG_Format == 54 || MG_Format == 55)
                 return 3;
-            int num = 0;
-            // Unlisted formats return ~0 = -1, except format 7, which returns 0.
-            if (MG_Format != 7)
-                num = ~num;
-            return num;
+            // Unlisted formats return -1, except format 7, which returns 0.
+            return MG_Format == 7 ? 0 : -1;
         }
 
         private unsafe int PrintersNumberBuffToInt(sbyte* buffer)
@@ -42,77 +38,72 @@ namespace MimeNexCLIBridge
             // Assembles a little-endian 32-bit value from four bytes, lowest first. Each byte is
             // cast to byte before shifting, so a negative sbyte does not spread its sign. Bytes
             // 0x01,0x02,0x00,0x00 give 0x0201 = 513.
-            return ((((int)(byte)*(buffer + 3) << 8 | (int)(byte)*(buffer + 2)) << 8 | (int)(byte)*(buffer + 1)) << 8 | (int)(byte)*buffer);
+            return (((byte)buffer[3] << 8 | (byte)buffer[2]) << 8 | (byte)buffer[1]) << 8 | (byte)buffer[0];
         }
 
         public unsafe PrinterCommand()
         {
-            this.hDll = (HINSTANCE__*)null;
-            this.ic_hDll = (HINSTANCE__*)null;
-            this.hDll = (HINSTANCE__*)null;
-            this.ic_hDll = (HINSTANCE__*)null;
+            this.hDll = null;
+            this.ic_hDll = null;
         }
 
-        private unsafe void nf()
+        private unsafe void ReleaseLibrary()
         {
-            HINSTANCE__* ptr = this.hDll;
-            if (ptr != (HINSTANCE__*)null)
-                Module1.FreeLibrary(ptr);
+            if (this.hDll != null)
+                NativeMethods.FreeLibrary(this.hDll);
             // Cleared so that a later initializeX can load a library again.
-            this.hDll = (HINSTANCE__*)null;
+            this.hDll = null;
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
             // With false nothing is released.
-            if (A_0)
+            if (disposing)
             {
-                this.nf();
+                this.ReleaseLibrary();
             }
         }
 
         public unsafe int canPrinterCommand()
         {
-            int num = this.hDll == (HINSTANCE__*)null ? 0 : 1;
-            return num;
+            return this.hDll == null ? 0 : 1;
         }
 
         public unsafe int Finish()
         {
-            HINSTANCE__* ptr = this.hDll;
-            if (ptr != (HINSTANCE__*)null && Module1.FreeLibrary(ptr) == 0)
+            if (this.hDll != null && NativeMethods.FreeLibrary(this.hDll) == 0)
                 return -1;
-            // Cleared as in nf(), so that canPrinterCommand answers 0 and initializeX can load again.
-            this.hDll = (HINSTANCE__*)null;
+            // Cleared as in ReleaseLibrary(), so that canPrinterCommand answers 0 and initializeX can load again.
+            this.hDll = null;
             return 0;
         }
 
         public unsafe int initializeX(string Model, string ConnectionType)
         {
-            int num = -1;
+            int result = -1;
             // Returns -1 when a library is already loaded or the model or connection string is
             // unmatched. printer_model is still set for K30 or K60 even if the connection string
             // matches neither.
-            if (this.hDll == (HINSTANCE__*)null)
+            if (this.hDll == null)
             {
                 if (Model == "K30")
                 {
                     PrinterCommand.printer_model = "K30";
                     if (ConnectionType == "USB")
-                        num = this.ImportFunction_K30_USB();
+                        result = this.ImportFunction_K30_USB();
                     if (ConnectionType == "LAN")
-                        num = this.ImportFunction_K30_LAN();
+                        result = this.ImportFunction_K30_LAN();
                 }
                 if (Model == "K60")
                 {
                     PrinterCommand.printer_model = "K60";
                     if (ConnectionType == "USB")
-                        num = this.ImportFunction_K60_USB();
+                        result = this.ImportFunction_K60_USB();
                     if (ConnectionType == "LAN")
-                        num = this.ImportFunction_K60_LAN();
+                        result = this.ImportFunction_K60_LAN();
                 }
             }
-            return num;
+            return result;
         }
 
         public int testUnitReadyX(string IpAddr, ref int ErrCode)
@@ -152,11 +143,10 @@ namespace MimeNexCLIBridge
 
         public unsafe int imageOut(string IpAddr, ref int ErrCode, int iColor, byte* pbyPlane, int iBuffer)
         {
-            int num = 687904;
             // printer_model is static, so the last initializeX on any instance decides the length.
             // K60 uses 2751616, four times 687904. Every other model, or no initialisation at all,
             // uses 687904.
-            int iLength = PrinterCommand.printer_model != "K60" ? num : 2751616;
+            int iLength = PrinterCommand.printer_model != "K60" ? 687904 : 2751616;
             if (this.ConnectionType == 1)
                 return this.CallNetworkPrintAPI(0, IpAddr, ref ErrCode, iColor, pbyPlane, iLength, iBuffer, -1, -1, -1);
             else
@@ -200,24 +190,16 @@ namespace MimeNexCLIBridge
             // Smart card calls apply only to connection type 0; any other type returns -10.
             if (this.ConnectionType != 0)
                 return -10;
-            int num1 = Module1.SCardDisconnect(PrinterCommand.hCardHandle2, dwDisposition);
-            int num2 = -1;
-            // ~(-1) is 0, so this returns 0 on success and -1 for any nonzero smart card result.
-            if (0 == num1)
-                num2 = ~num2;
-            return num2;
+            // Returns 0 on success and -1 for any nonzero smart card result.
+            return NativeMethods.SCardDisconnect(PrinterCommand.hCardHandle2, dwDisposition) == 0 ? 0 : -1;
         }
 
         public int M_SCardReleaseContext()
         {
             if (this.ConnectionType != 0)
                 return -10;
-            int num1 = Module1.SCardReleaseContext(PrinterCommand.hContext2);
-            int num2 = -1;
             // Returns 0 on success and -1 for any failure code.
-            if (0 == num1)
-                num2 = ~num2;
-            return num2;
+            return NativeMethods.SCardReleaseContext(PrinterCommand.hContext2) == 0 ? 0 : -1;
         }
 
         public unsafe int M_SCardStatus(sbyte** mzReaderName, uint* pcchReaderLen, uint* pdwState, uint* pdwProtocol, byte* pbAtr, uint* pcbAtrLen)
@@ -225,7 +207,7 @@ namespace MimeNexCLIBridge
             if (this.ConnectionType != 0)
                 return -10;
             *(int*)pcchReaderLen = -1;
-            return Module1.SCardStatusW(PrinterCommand.hCardHandle2, (char*)mzReaderName, pcchReaderLen, pdwState, pdwProtocol, pbAtr, pcbAtrLen);
+            return NativeMethods.SCardStatusW(PrinterCommand.hCardHandle2, (char*)mzReaderName, pcchReaderLen, pdwState, pdwProtocol, pbAtr, pcbAtrLen);
         }
 
         public unsafe int M_SCardGetAttrib(uint dwAttrId, byte* pbAtr, uint* pcbAtrLen)
@@ -233,35 +215,33 @@ namespace MimeNexCLIBridge
             if (this.ConnectionType != 0)
                 return -10;
             *(int*)pcbAtrLen = -1;
-            return Module1.SCardGetAttrib(PrinterCommand.hCardHandle2, dwAttrId, pbAtr, pcbAtrLen);
+            return NativeMethods.SCardGetAttrib(PrinterCommand.hCardHandle2, dwAttrId, pbAtr, pcbAtrLen);
         }
 
         public unsafe int M_SCardSetAttrib(uint dwAttrId, byte* pbAtr, uint cbAtrLen)
         {
             if (this.ConnectionType != 0)
                 return -10;
-            int num1 = Module1.SCardSetAttrib(PrinterCommand.hCardHandle2, dwAttrId, pbAtr, cbAtrLen);
+            int result = NativeMethods.SCardSetAttrib(PrinterCommand.hCardHandle2, dwAttrId, pbAtr, cbAtrLen);
             // A result of 50 is returned negated as -50. Every other code, including 0 for
             // success, passes through unchanged.
-            int num2 = num1 == 50 ? -50 : num1;
-            return num2;
+            return result == 50 ? -50 : result;
         }
 
         public unsafe int M_SCardControl(uint ControlCode, void* SendBuffer, uint SendLength, void* ReceiveBuffer, uint ReceiveLength, uint* IpBytesReturned)
         {
-            return Module1.SCardControl(PrinterCommand.hCardHandle2, ControlCode, SendBuffer, SendLength, ReceiveBuffer, ReceiveLength, IpBytesReturned);
+            return NativeMethods.SCardControl(PrinterCommand.hCardHandle2, ControlCode, SendBuffer, SendLength, ReceiveBuffer, ReceiveLength, IpBytesReturned);
         }
 
         public unsafe int ICControl_LAN(string IpAddr, ref int ErrCode, int iICType, int iAction)
         {
-            int num = this.ConnectionType == 1 ? this.CallNetworkPrintAPI(0, IpAddr, ref ErrCode, iICType, iAction, 0) : -10;
-            return num;
+            return this.ConnectionType == 1 ? this.CallNetworkPrintAPI(0, IpAddr, ref ErrCode, iICType, iAction, 0) : -10;
         }
 
         public void Dispose()
         {
             this.Dispose(true);
-            GC.SuppressFinalize((object)this);
+            GC.SuppressFinalize(this);
         }
     }
 }

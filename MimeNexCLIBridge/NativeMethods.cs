@@ -37,7 +37,7 @@ namespace MimeNexCLIBridge
     /// <summary>
     /// The module's native imports: loading and freeing a library, finding its exports, and winscard.
     /// </summary>
-    public static unsafe class Module1
+    public static unsafe class NativeMethods
     {
         /// <summary>
         /// Loads a library by name from the program's folder or the system's search path; null when it is not found.
@@ -45,7 +45,7 @@ namespace MimeNexCLIBridge
         public static HINSTANCE__* LoadLibrary(string lpLibFileName)
         {
             IntPtr handle;
-            return NativeLibrary.TryLoad(lpLibFileName, typeof(Module1).Assembly, null, out handle) ? (HINSTANCE__*)handle : null;
+            return NativeLibrary.TryLoad(lpLibFileName, typeof(NativeMethods).Assembly, null, out handle) ? (HINSTANCE__*)handle : null;
         }
 
         /// <summary>
