@@ -107,7 +107,7 @@ namespace MireRo
             }
             // Only USB connections need a slot and ID lookup; LAN calls address the printer by
             // IPAdress alone.
-            if ((Int32)_Port == (Int32)CommonCardPrinterData_PrinterConnection.USB)
+            if (_Port == CommonCardPrinterData_PrinterConnection.USB)
             {
                 // When no attached printer has the address, the library is released and nothing
                 // is initialized, so no later call reaches a printer by a stale slot and ID.
@@ -402,7 +402,7 @@ namespace MireRo
                             {
                                 // Record offset works the same way, for example i = 1 starts at
                                 // byte 104.
-                                Int32 cnt2 = i * (Int32)104;  //Each Printer gets 104Byte         
+                                Int32 cnt2 = i * 104;  //Each Printer gets 104Byte         
                                 this.Printers = this.Printers + 1;
                                 Array.Copy(bytes, cnt2 + 40, Model_Temp, 0, 16);
                                 this.ConnectionAddressModel[this.Printers - 1, 0] = "LAN";
@@ -449,7 +449,7 @@ namespace MireRo
             Int32 iBusy = 0;
             // The status comes back through iBusy; the call's own return value is ignored.
             Command.testUnitReadyX(IPAdress, ref iBusy);
-            return (CommonCardPrinterData_PrinterStatus)(Int32)iBusy;
+            return (CommonCardPrinterData_PrinterStatus)iBusy;
         }
         #endregion
 
@@ -536,14 +536,14 @@ namespace MireRo
                 Status = Command.Rezero(IPAdress, ref iBusy, (Int32)iAction);
                 if (Status >= 0)
                 {
-                    Status = (Int32)iBusy;
+                    Status = iBusy;
                 }
             }
             else
             {
                 Status = Command.Rezero(iSlot, iID, (Int32)iAction);
             }
-            return (CommonCardPrinterData_JobResult)(Int32)Status;
+            return (CommonCardPrinterData_JobResult)Status;
         }
 
         #endregion Rezero
@@ -572,7 +572,7 @@ namespace MireRo
             // m_load is called with IPAdress and no slot or ID, so the USB path depends on how the
             // bridge handles the address; the result is read from iBusy.
             Command.m_load(IPAdress, ref iBusy, (Int32)CardPosition, (Int32)iFlip, (Int32)iFilmInit, (Int32)iImmed);
-            return (CommonCardPrinterData_JobResult)(Int32)iBusy;
+            return (CommonCardPrinterData_JobResult)iBusy;
         }
 
         /// <summary>
@@ -596,7 +596,7 @@ namespace MireRo
             Int32 iBusy = 0;
             // As with m_load, the result comes from iBusy and the return value is ignored.
             Command.m_move(IPAdress, ref iBusy, (Int32)CardPosition, (Int32)iFlip, (Int32)iFilmInit, (Int32)iImmed);
-            return (CommonCardPrinterData_JobResult)(Int32)iBusy;
+            return (CommonCardPrinterData_JobResult)iBusy;
         }
         #endregion Load/Move
 
@@ -614,15 +614,15 @@ namespace MireRo
             {
                 return null;
             }
-            System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, (Int32)bmp.Width, (Int32)bmp.Height);
+            System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, bmp.Width, bmp.Height);
             // LockBits takes the bitmap's own pixel format, so the byte count reflects 1 byte per
             // pixel for 8bpp images or 3 for 24bpp images, plus any row padding.
             System.Drawing.Imaging.BitmapData bitmapData = bmp.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadWrite, bmp.PixelFormat);
             IntPtr ptr = bitmapData.Scan0;
             // Stride can be negative for bottom-up bitmaps, so its absolute value is used.
-            Int32 bytes = System.Math.Abs(bitmapData.Stride) * (Int32)bmp.Height;
+            Int32 bytes = System.Math.Abs(bitmapData.Stride) * bmp.Height;
             Byte[] rgbValues = new Byte[bytes];
-            System.Runtime.InteropServices.Marshal.Copy(ptr, rgbValues, 0, (Int32)bytes);
+            System.Runtime.InteropServices.Marshal.Copy(ptr, rgbValues, 0, bytes);
             // The bits are unlocked right after copying, so the returned array is a copy that can
             // be used without the bitmap being locked.
             bmp.UnlockBits(bitmapData);
@@ -747,7 +747,7 @@ namespace MireRo
             if (Port.Equals("LAN"))
             {
                 iStatus = Command.Print_On_Card(IPAdress, ref iBusy, (Int32)(CommonCardPrinterData_CPMode.MONO_SIDE), (Int32)iDest, (Int32)iFlip, (Int32)Immed);
-                iStatus = (Int32)iBusy;
+                iStatus = iBusy;
             }
             else
             {
@@ -765,7 +765,7 @@ namespace MireRo
                     iStatus = Command.retransferAndEject(iSlot, iID, (Int32)Immed);
                 }
             }
-            return (CommonCardPrinterData_JobResult)(Int32)iStatus;
+            return (CommonCardPrinterData_JobResult)iStatus;
         }
 
         /// <summary>
@@ -792,9 +792,9 @@ namespace MireRo
             else
             {
                 Status = Command.Print_On_Film(IPAdress, ref iBusy, (Int32)iColor, (Int32)iBuffer, (Int32)Immed);
-                Status = (Int32)iBusy;
+                Status = iBusy;
             }
-            return (CommonCardPrinterData_JobResult)(Int32)Status;
+            return (CommonCardPrinterData_JobResult)Status;
         }
 
         #endregion Print on Card
@@ -821,13 +821,13 @@ namespace MireRo
             if (Port.Equals("LAN"))
             {
                 iSecSts = Command.SecurityPrint_On_Card(IPAdress, ref iBusy, (Int32)iColor, (Int32)iBuffer, (Int32)Immed);
-                iSecSts = (Int32)iBusy;
+                iSecSts = iBusy;
             }
             else if (Port.Equals("USB"))
             {
                 iSecSts = Command.securityPrint(iSlot, iID, (Int32)iColor, (Int32)iBuffer, (Int32)Immed);
             }
-            return (CommonCardPrinterData_JobResult)(Int32)iSecSts;
+            return (CommonCardPrinterData_JobResult)iSecSts;
         }
 
         #endregion
@@ -923,10 +923,10 @@ namespace MireRo
                 // As with the other LAN calls, the result comes from iBusy.
                 if (Port.Equals("LAN"))
                 {
-                    Status = (Int32)iBusy;
+                    Status = iBusy;
                 }
             }
-            return (CommonCardPrinterData_JobResult)(Int32)Status;
+            return (CommonCardPrinterData_JobResult)Status;
         }
 
         /// <summary>
@@ -964,7 +964,7 @@ namespace MireRo
                         buf_pos = bytes[3];
                     }
                     // On a valid LAN reply the returned status comes from iBusy.
-                    Sts = (Int32)iBusy;
+                    Sts = iBusy;
                 }
                 // On USB the reply counts only on success; byte 0 is the state, with 4 for no card
                 // and 0 meaning byte 7 holds the position.
@@ -981,7 +981,7 @@ namespace MireRo
                 }
             }
             Position = buf_pos;
-            return (CommonCardPrinterData_JobResult)(Int32)Sts;
+            return (CommonCardPrinterData_JobResult)Sts;
         }
 
         #endregion Read Position
@@ -1009,9 +1009,9 @@ namespace MireRo
             else
             {
                 Status = Command.ICControl_LAN(IPAdress, ref iBusy, (Int32)iICType, (Int32)iAction);
-                Status = (Int32)iBusy;
+                Status = iBusy;
             }
-            return (CommonCardPrinterData_JobResult)(Int32)Status;
+            return (CommonCardPrinterData_JobResult)Status;
         }
 
         #endregion IC Control
@@ -1029,7 +1029,7 @@ namespace MireRo
                 return CommonCardPrinterData_JobResult.PrinterNotInitialized;
             }
             // This only needs the flag; it uses no address or slot.
-            return (CommonCardPrinterData_JobResult)(Int32)Command.Finish();
+            return (CommonCardPrinterData_JobResult)Command.Finish();
         }
 
         #endregion Finish
@@ -1080,10 +1080,10 @@ namespace MireRo
                     // LAN takes a bit-mask colour code from GetColorForLAN, while USB passes the
                     // enum value directly.
                     Status = Command.imageOut(IPAdress, ref iBusy, GetColorForLAN(iColor), pdata, (Int32)iBuffer);
-                    Status = (Int32)iBusy;
+                    Status = iBusy;
                 }
             }
-            return (CommonCardPrinterData_JobResult)(Int32)Status;
+            return (CommonCardPrinterData_JobResult)Status;
         }
 
         #endregion Image Out
@@ -1105,7 +1105,7 @@ namespace MireRo
             }
             // The length must be between 0 and 256, because a LUT has at most one entry per 8-bit
             // level; pbyPlane's real length is not checked.
-            if ((LUTLength > 256) || (LUTLength < 0))
+            if ((LUTLength > Define.LUT_TABLE_SIZE) || (LUTLength < 0))
             {
                 return CommonCardPrinterData_JobResult.WrongParameters;
             }
@@ -1122,10 +1122,10 @@ namespace MireRo
                     // The LAN LUT colour is a bit mask, the same as the image colours; USB uses
                     // the enum value.
                     Status = Command.LUTOut(IPAdress, ref iBusy, GetLUTColorForLAN(iColor), pdata, LUTLength);
-                    Status = (Int32)iBusy;
+                    Status = iBusy;
                 }
             }
-            return (CommonCardPrinterData_JobResult)(Int32)Status;
+            return (CommonCardPrinterData_JobResult)Status;
         }
 
         /// <summary>
@@ -1578,7 +1578,7 @@ namespace MireRo
             {
                 return -1;
             }
-            Int32 rgbcount = (Int32)rgb.Length;
+            Int32 rgbcount = rgb.Length;
 
             if (PrinterModel == "K60")
             {
@@ -1612,13 +1612,13 @@ namespace MireRo
             {
                 // GDI+ stores 24bpp pixels as B, G, R, so the first byte, used here for Y, is
                 // blue, which is right because yellow is the complement of blue.
-                int data = (Int32)(255 - rgb[cnt + 0]);
+                int data = 255 - rgb[cnt + 0];
                 ymckData.Y[i] = Convert.ToByte(data);
 
-                data = (Int32)(255 - rgb[cnt + 1]);
+                data = 255 - rgb[cnt + 1];
                 ymckData.M[i] = Convert.ToByte(data);
 
-                data = (Int32)(255 - rgb[cnt + 2]);
+                data = 255 - rgb[cnt + 2];
                 ymckData.C[i] = Convert.ToByte(data);
                 i++;
             }
@@ -2235,7 +2235,7 @@ namespace MireRo
             {
                 Status = Command.sendDiagnostic(iSlot, iID, (Int32)iTestMode, (Int32)iTestPattern, iTestCount);
             }
-            return (CommonCardPrinterData_JobResult)(Int32)Status;
+            return (CommonCardPrinterData_JobResult)Status;
         }
 
         /// <summary>
@@ -2260,7 +2260,7 @@ namespace MireRo
                     Status = Command.writeBuffer(iSlot, iID, BufferID, buf, pbyDataLength);
                 }
             }
-            return (CommonCardPrinterData_JobResult)(Int32)Status;
+            return (CommonCardPrinterData_JobResult)Status;
         }
 
         /// <summary>
@@ -2285,7 +2285,7 @@ namespace MireRo
                     Status = Command.readBuffer(iSlot, iID, BufferID, buf, pbyDataLength);
                 }
             }
-            return (CommonCardPrinterData_JobResult)(Int32)Status;
+            return (CommonCardPrinterData_JobResult)Status;
         }
 
         #region Lcd Control
@@ -2360,7 +2360,7 @@ namespace MireRo
                     Status = Command.writeBuffer(iSlot, iID, (Int32)CommonCardPrinterData_BufferID.LCD_STAMP_IMAGE, buf, bufferLength);
                 }
             }
-            return (CommonCardPrinterData_JobResult)(Int32)Status;
+            return (CommonCardPrinterData_JobResult)Status;
         }
 
         /// <summary>
@@ -2403,7 +2403,7 @@ namespace MireRo
                     indexInByte++;
                     // Every 8 pixels make one byte, with the leftmost pixel as the most
                     // significant bit, for example "10000000" becomes 128.
-                    if (indexInByte == 8)
+                    if (indexInByte == LCDImageByteSize)
                     {
                         imageBuffer[indexInBuffer] = (Byte)BinaryStringToDecimal(new String(imageByte));
                         indexInByte = 0;
@@ -2458,7 +2458,7 @@ namespace MireRo
                     }
                 }
             }
-            return (CommonCardPrinterData_JobResult)(Int32)Status;
+            return (CommonCardPrinterData_JobResult)Status;
         }
 
         /// <summary>
@@ -2480,7 +2480,7 @@ namespace MireRo
                     Status = Command.writeBuffer(iSlot, iID, (Int32)CommonCardPrinterData_BufferID.LCD_TIMER, buf, buffer.Length);
                 }
             }
-            return (CommonCardPrinterData_JobResult)(Int32)Status;
+            return (CommonCardPrinterData_JobResult)Status;
         }
 
         /// <summary>
@@ -2610,8 +2610,8 @@ namespace MireRo
                     btnImage = createButton(button1, font1);
                     if (btnImage != null)
                     {
-                        buttonWidth = (Int32)btnImage.Width;
-                        buttonHeight = (Int32)btnImage.Height;
+                        buttonWidth = btnImage.Width;
+                        buttonHeight = btnImage.Height;
                         // A button is only drawn if it fits 32x10; createButton always makes
                         // exactly 32x10, so this always passes.
                         if (buttonWidth <= 32 && buttonHeight <= 10)
@@ -2630,8 +2630,8 @@ namespace MireRo
                     btnImage = createButton(button2, font1);
                     if (btnImage != null)
                     {
-                        buttonWidth = (Int32)btnImage.Width;
-                        buttonHeight = (Int32)btnImage.Height;
+                        buttonWidth = btnImage.Width;
+                        buttonHeight = btnImage.Height;
                         if (buttonWidth <= 32 && buttonHeight <= 10)
                         {
                             // The centre button is centred on the width: (128 - 32) / 2 = 48.
@@ -2647,8 +2647,8 @@ namespace MireRo
                     btnImage = createButton(button3, font1);
                     if (btnImage != null)
                     {
-                        buttonWidth = (Int32)btnImage.Width;
-                        buttonHeight = (Int32)btnImage.Height;
+                        buttonWidth = btnImage.Width;
+                        buttonHeight = btnImage.Height;
                         if (buttonWidth <= 32 && buttonHeight <= 10)
                         {
                             // The right button ends at x=124, mirroring the 4-pixel margin on the
@@ -2662,7 +2662,7 @@ namespace MireRo
                 }
                 if (!String.IsNullOrEmpty(message))
                 {
-                    System.Drawing.SizeF size = (System.Drawing.SizeF)gfx.MeasureString(message, font2);
+                    System.Drawing.SizeF size = gfx.MeasureString(message, font2);
                     float width = size.Width;
                     float height = size.Height;
                     float x = -1;
@@ -2671,18 +2671,18 @@ namespace MireRo
                     // it is centred in the full 32.
                     if (isButtonCreated)
                     {
-                        if (width <= 128 && height <= 20)
+                        if (width <= LCDImageWidth && height <= 20)
                         {
-                            x = (128 - width) / 2;
+                            x = (LCDImageWidth - width) / 2;
                             y = (20 - height) / 2;
                         }
                     }
                     else
                     {
-                        if (width <= 128 && height <= 32)
+                        if (width <= LCDImageWidth && height <= LCDImageHeight)
                         {
-                            x = (128 - width) / 2;
-                            y = (32 - height) / 2;
+                            x = (LCDImageWidth - width) / 2;
+                            y = (LCDImageHeight - height) / 2;
                         }
                     }
                     // A message that does not fit keeps x and y at -1 and is not drawn.
@@ -2714,7 +2714,7 @@ namespace MireRo
             System.Drawing.Graphics gfx = System.Drawing.Graphics.FromImage(retImage);
             System.Drawing.Color bg = System.Drawing.Color.White;
             System.Drawing.Color fg = System.Drawing.Color.Black;
-            System.Drawing.SizeF size = (System.Drawing.SizeF)gfx.MeasureString(text, font);
+            System.Drawing.SizeF size = gfx.MeasureString(text, font);
             // A 1-pixel corner radius gives the 32x10 button slightly rounded corners; the text is
             // drawn white on black and centred.
             System.Drawing.Drawing2D.GraphicsPath path = RoundedRect(new System.Drawing.Rectangle(0, 0, 32, 10), 1);
