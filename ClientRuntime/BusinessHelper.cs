@@ -47,7 +47,6 @@ namespace ClientRuntime
             // Send returns the result string, or the error message when the response carries no
             // result.
             string val = EspfClientProcessor.Send(IP, Port, CommProcType, request);
-            var response = new EspfResponse { result = val };
             return val;
         }
 

@@ -54,7 +54,7 @@ namespace ClientRuntime
             }
             catch (Exception ex)
             {
-                throw new Exception("Serialisation Error : " + ex.Message + "\r\n answer:>" + LastAnswer.ToString() + "<\r\n");
+                throw new Exception("Serialisation Error : " + ex.Message + "\r\n answer:>" + LastAnswer + "<\r\n");
             }
 
             // A response with neither result nor error throws a NullReferenceException here.
@@ -101,7 +101,6 @@ namespace ClientRuntime
             try
             {
                 var stream = client.GetStream();
-                int bytesRead = 0;
 
                 var data = System.Text.Encoding.UTF8.GetBytes(request);
                 stream.Write(data, 0, data.Length);
@@ -122,7 +121,6 @@ namespace ClientRuntime
                     // A read can split a multibyte UTF-8 character across chunks, and each chunk
                     // is decoded separately.
                     bytes = stream.Read(answer, 0, answer.Length);
-                    bytesRead += bytes;
                     val += System.Text.Encoding.UTF8.GetString(answer, 0, bytes);
                     tested = true;
                     System.Threading.Thread.Sleep(10);
